@@ -97,11 +97,11 @@ namespace DbTool
 							string dateString = asciiEncoding.GetString(p.Value);
 
 							// EXIF gives "yyyy:MM:dd HH:mm:ss". Example: "2010:07:15 14:30:00"
-							// becomes "2010\07\15 14:30:00" before DateTime.Parse. A missing
+							// becomes "2010/07/15 14:30:00" before DateTime.Parse. A missing
 							// space, a bad date or a parse failure drops to the catch below.
 							string[] dateStringArray = dateString.Split(' ');
 							string dateFileString = dateStringArray[0];
-							dateFileString = dateFileString.Replace(":","\\");
+							dateFileString = dateFileString.Replace(":","/");
 							dateString = dateFileString + " " + dateStringArray[1];
 							ImageData[iId].dtCreationDateTime = System.DateTime.Parse(dateString);
 							break;

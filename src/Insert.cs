@@ -66,10 +66,9 @@ namespace DbTool
 				int iResolution = -1;
 				int iFileSize = -1;
 
-				// Every extension other than ".gif", including ".GIF" because the comparison is
-				// case-sensitive, is stored as "image/pjpeg".
+				// Every extension other than ".gif", in any case, is stored as "image/pjpeg".
 				string sContentType;
-				if (sExtension == ".gif")
+				if (string.Compare(sExtension, ".gif", true) == 0)
 				{
 					sContentType = "image/gif";
 				}
@@ -471,10 +470,10 @@ namespace DbTool
 							IsComplete = true;
 						}
 
-						// The whole buffer is passed on every call, including the last one. For a
-						// 10000-byte final chunk, the 5000 bytes after it still hold data from the
-						// previous read.
+						// Only the bytes read are sent, so a 10000-byte final chunk goes up as 10000
+						// bytes and not with the rest of the previous read behind it.
 						oParams[4].Value = ayBuffer;
+						oParams[4].Size = iBytesRead;
 						oParams[2].Value = IsStart;
 						oParams[3].Value = IsComplete;
 

@@ -665,14 +665,25 @@ namespace DbTool
 		}
 
 		/// <summary>
-		/// Adds one file element per photo, in list order, with children in a fixed order. ToString
-		/// throws on a null field, so every photo must have been set up by SetupImage before this
-		/// runs.
+		/// Adds one file element per photo, in list order, with children in a fixed order. A photo
+		/// not stepped to yet is written with the defaults in infoToUse and its own file name, as
+		/// SetupImage would have filled it.
 		/// </summary>
 		private void createXmlFile(XmlDocument xmlDoc)
 		{
 			//retrieve the site element
 			XmlElement root = xmlDoc.DocumentElement;
+
+			for(int i = 0; i < this.completeInfoStruct.Length; i++)
+			{
+				if(!this.completeInfoStruct[i].bImageEdited)
+				{
+					this.completeInfoStruct[i] = this.infoToUse;
+					this.completeInfoStruct[i].sFileName = Path.GetFileName(fileName[i]);
+					this.completeInfoStruct[i].bImageEdited = true;
+					this.completeInfoStruct[i].bUploadImage = true;
+				}
+			}
 		
 			//we create a new node called entry that will be added to the root node
 			foreach(XmlFileForm.infoStruct info in this.completeInfoStruct)

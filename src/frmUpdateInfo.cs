@@ -570,6 +570,7 @@ namespace DbTool
 
 		private void btnOptions_Click(object sender, System.EventArgs e) 
 		{
+			new OptionForm(this.Registry).ShowDialog();
 		}
 
 		private void btnFileBrowse_Click(object sender, System.EventArgs e) 

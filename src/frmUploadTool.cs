@@ -552,7 +552,8 @@ namespace DbTool
             {
                 if (this.txtSelectFiles.Text != "")
                 {
-                    this.Storage.FileNames = this.txtSelectFiles.Text.Split(';');
+                    // The box's own format ends in ';', which is dropped so no entry is empty.
+                    this.Storage.FileNames = this.txtSelectFiles.Text.TrimEnd(new char[] { ';' }).Split(';');
                     flag = true;
                 }
             }
@@ -841,7 +842,9 @@ namespace DbTool
 
         private void GetFileAttributes()
         {
-            this.Storage.Title = this.txtTitle.Text;
+            // With "Use file name as title?" ticked no title is sent, so each photo keeps its file
+            // name as the title.
+            this.Storage.Title = this.chkUseFileNameAsTitle.Checked ? "" : this.txtTitle.Text;
             this.Storage.Location = this.cmbLocation.Text;
             this.Storage.Event = this.cmbEvent.Text;
             this.Storage.Event2 = this.cmbEvent2.Text;

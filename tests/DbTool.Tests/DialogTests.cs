@@ -1,0 +1,204 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using System.Windows.Forms;
+using DbTool;
+using Xunit;
+
+namespace DbTool.Tests
+{
+	/// <summary>
+	/// Drives the dialogs the way frmUploadTool does: ShowDialog, with the user's actions run from
+	/// a timer inside the modal loop. Nothing asserts inside the timer, so a failure cannot hang
+	/// the modal loop; values are captured and checked afterwards.
+	/// </summary>
+	public class DialogTests
+	{
+		private const string TestRegistryPath = @"Software\DbToolTests\Options";
+
+		private static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+		}
+
+		private static DialogResult ShowAndDo(Form form, Action userActions)
+		{
+			using (Timer timer = new Timer())
+			{
+				timer.Interval = 50;
+				timer.Tick += (s, e) => { timer.Stop(); userActions(); };
+				timer.Start();
+				return form.ShowDialog();
+			}
+		}
+
+		private static RegistryUtil FreshRegistry()
+		{
+			RegistryUtil registry = new RegistryUtil(TestRegistryPath);
+			registry.UseCreateDate = false;
+			registry.UseFileNameAsDesc = false;
+			registry.PromptForDelete = true;
+			registry.Interactive = true;
+			registry.SqlTimeOut = 30;
+			registry.RetryAttempts = 3;
+			return registry;
+		}
+
+		[Fact]
+		public void TickedAlbumsComeBackFromGetSelectedGroups()
+		{
+			using (SelectableList list = new SelectableList())
+			{
+				list.ClearAll();
+				list.Add("Holiday");
+				list.Add("Family");
+				list.Add("Work");
+				list.SetTitle("Select your albums:");
+				DialogResult result = ShowAndDo(list, () =>
+				{
+					CheckedListBox box = Field<CheckedListBox>(list, "lstGroups");
+					box.SetItemChecked(0, true);
+					box.SetItemChecked(2, true);
+					Field<Button>(list, "btnOk").PerformClick();
+				});
+				Assert.Equal(DialogResult.OK, result);
+				Assert.Equal(new ArrayList { "Holiday", "Work" }, list.GetSelectedGroups());
+			}
+		}
+
+		[Fact]
+		public void InteractiveEditsCopyAndUploadTickComeBack()
+		{
+			DataStorage storage = new DataStorage();
+			storage.AddToPeopleList("Ann");
+			ImageStruct first = new ImageStruct { sFileName = "/nonexistent/a.jpg", sTitle = "a", sYear = "2001", sDatePrecision = "1", bUploadImage = true };
+			ImageStruct second = new ImageStruct { sFileName = "/nonexistent/b.jpg", sTitle = "b", sYear = "2002", sDatePrecision = "0", bUploadImage = true };
+			using (InteractiveDescription description = new InteractiveDescription(storage))
+			{
+				description.SetupThisImage(first, 1, 2, second);
+				DialogResult firstResult = ShowAndDo(description, () =>
+				{
+					Field<TextBox>(description, "txtTitle").Text = "Beach";
+					Field<ComboBox>(description, "cmbPeople").Text = "Bob";
+					Field<TextBox>(description, "txtDescription").Text = "Sunset";
+					Field<CheckBox>(description, "chkUploadImage").Checked = false;
+					Field<Button>(description, "btnNext").PerformClick();
+				});
+				ImageStruct firstUpdated = description.GetUpdatedInfo();
+				Assert.Equal(DialogResult.Yes, firstResult);
+				Assert.Equal("Beach", firstUpdated.sTitle);
+				Assert.Equal("Bob", firstUpdated.sPeople);
+				Assert.Equal("Sunset", firstUpdated.sDescription);
+				Assert.False(firstUpdated.bUploadImage);
+				Assert.Equal("/nonexistent/a.jpg", firstUpdated.sFileName);
+				Assert.Equal("2001", firstUpdated.sYear);
+				Assert.Equal("1", firstUpdated.sDatePrecision);
+				Assert.True(storage.ExistsInPeopleList("Bob"));
+
+				bool bobOffered = false;
+				description.SetupThisImage(second, 2, 2, firstUpdated);
+				DialogResult secondResult = ShowAndDo(description, () =>
+				{
+					bobOffered = Field<ComboBox>(description, "cmbPeople").Items.Contains("Bob");
+					Field<Button>(description, "btnCopyPrevious").PerformClick();
+					Field<Button>(description, "btnUpload").PerformClick();
+				});
+				ImageStruct secondUpdated = description.GetUpdatedInfo();
+				Assert.Equal(DialogResult.OK, secondResult);
+				Assert.True(bobOffered);
+				Assert.Equal("Beach", secondUpdated.sTitle);
+				Assert.Equal("Bob", secondUpdated.sPeople);
+				Assert.Equal("2001", secondUpdated.sYear);
+				Assert.True(secondUpdated.bUploadImage);
+				Assert.Equal("/nonexistent/b.jpg", secondUpdated.sFileName);
+				Assert.Equal("0", secondUpdated.sDatePrecision);
+			}
+		}
+
+		[Fact]
+		public void OptionsOkWritesSettingsAndCancelDoesNot()
+		{
+			RegistryUtil registry = FreshRegistry();
+			using (OptionForm form = new OptionForm(registry))
+			{
+				DialogResult result = ShowAndDo(form, () =>
+				{
+					Field<CheckBox>(form, "chkUseCreateDate").Checked = true;
+					Field<CheckBox>(form, "chkUseFileNameAsDesc").Checked = true;
+					Field<CheckBox>(form, "chkPromptForDelete").Checked = false;
+					Field<CheckBox>(form, "chkInteractive").Checked = false;
+					Field<TextBox>(form, "txtSqlTimeOut").Text = "45";
+					Field<TextBox>(form, "txtRetryAttempts").Text = "5";
+					Field<Button>(form, "btnOk").PerformClick();
+				});
+				Assert.Equal(DialogResult.OK, result);
+			}
+			Assert.True(registry.UseCreateDate);
+			Assert.True(registry.UseFileNameAsDesc);
+			Assert.False(registry.PromptForDelete);
+			Assert.False(registry.Interactive);
+			Assert.Equal(45, registry.SqlTimeOut);
+			Assert.Equal(5, registry.RetryAttempts);
+
+			string shownTimeOut = null;
+			using (OptionForm form = new OptionForm(registry))
+			{
+				DialogResult result = ShowAndDo(form, () =>
+				{
+					shownTimeOut = Field<TextBox>(form, "txtSqlTimeOut").Text;
+					Field<CheckBox>(form, "chkUseCreateDate").Checked = false;
+					Field<CheckBox>(form, "chkInteractive").Checked = true;
+					Field<TextBox>(form, "txtSqlTimeOut").Text = "99";
+					Field<Button>(form, "btnCancel").PerformClick();
+				});
+				Assert.Equal(DialogResult.Cancel, result);
+			}
+			Assert.Equal("45", shownTimeOut);
+			Assert.True(registry.UseCreateDate);
+			Assert.False(registry.Interactive);
+			Assert.Equal(45, registry.SqlTimeOut);
+		}
+
+		[Fact]
+		public void OptionsRefuseNonNumberTimeOutAndStayOpen()
+		{
+			RegistryUtil registry = FreshRegistry();
+			bool messageClosed = false;
+			bool stillOpen = false;
+			using (OptionForm form = new OptionForm(registry))
+			using (Timer closer = new Timer())
+			{
+				// The message box is modal, so it is closed from this timer: any other visible form.
+				closer.Interval = 100;
+				closer.Tick += (s, e) =>
+				{
+					foreach (Form open in Application.OpenForms)
+					{
+						if (!(open is OptionForm) && open.Visible)
+						{
+							closer.Stop();
+							messageClosed = true;
+							open.Close();
+							return;
+						}
+					}
+				};
+				DialogResult result = ShowAndDo(form, () =>
+				{
+					Field<CheckBox>(form, "chkUseCreateDate").Checked = true;
+					Field<TextBox>(form, "txtSqlTimeOut").Text = "abc";
+					closer.Start();
+					Field<Button>(form, "btnOk").PerformClick();
+					closer.Stop();
+					stillOpen = form.Visible && form.DialogResult == DialogResult.None;
+					Field<Button>(form, "btnCancel").PerformClick();
+				});
+				Assert.Equal(DialogResult.Cancel, result);
+			}
+			Assert.True(messageClosed);
+			Assert.True(stillOpen);
+			Assert.False(registry.UseCreateDate);
+			Assert.Equal(30, registry.SqlTimeOut);
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using System.Windows.Forms;
+using Xunit;
+using static DbTool.Tests.TestSupport;
+
+namespace DbTool.Tests
+{
+	/// <summary>
+	/// The sign-in window at program start, signing in by itself with the remembered settings.
+	/// </summary>
+	public class SignInTests
+	{
+		[Fact]
+		public void SeedUserSignsInAndFillsTheStorage()
+		{
+			frmLogin login = new frmLogin(LoginSettings("SignIn", "photos1"), RegistryRoot + "SignIn", true);
+
+			Assert.Equal(DialogResult.OK, login.ShowDialog());
+			Assert.True(login.OpenUploadTool);
+			Assert.Equal(1, login.Storage.UserId);
+			Assert.Equal("photouser", login.Storage.UserName);
+			Assert.Equal(Server, login.Storage.DbIpAddress);
+			Assert.Equal(RegistryRoot + "SignIn", login.Storage.RegistryPath);
+		}
+
+		[Fact]
+		public void WrongPasswordIsRefusedWithTheLoginError()
+		{
+			frmLogin login = new frmLogin(LoginSettings("Refused", "wrong"), RegistryRoot + "Refused", true);
+			DialogResult result = DialogResult.None;
+
+			var messages = CloseMessageBoxes(() => result = login.ShowDialog(), login);
+
+			Assert.NotEqual(DialogResult.OK, result);
+			Assert.Single(messages);
+			Assert.StartsWith("Unable to sign in: Login failed for user 'photouser'.", messages[0]);
+			Assert.Null(login.Storage);
+		}
+	}
+}
