@@ -27,7 +27,7 @@ export DBTOOL_TEST_SERVER="127.0.0.1,$port"
 
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 status=0
-xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+timeout 1200 xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
 	tests/DbTool.Tests/bin/Debug/net48/DbTool.Tests.dll -noshadow -parallel none | tee "$work/tests.log" || status=$?
 summary=$(grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*, Skipped: [0-9]*' "$work/tests.log" || true)
 if [ -n "$summary" ]; then

@@ -6,8 +6,8 @@ namespace DbTool
 {
 	/// <summary>
 	/// Progress window with two bars. Every public setter is marshalled to the UI thread with
-	/// Invoke, so the upload worker can call it. The form's handle must exist first, or Invoke
-	/// throws.
+	/// Invoke, so the upload worker can call it. Invoke needs the form's handle, so the
+	/// constructor creates it before any worker can call.
 	/// </summary>
 	public class DualProgressForm : Form, Callback.IProgressCallback
 	{
@@ -34,6 +34,7 @@ namespace DbTool
 		public DualProgressForm(frmUploadTool oParent)
 		{
 			InitializeComponent();
+			CreateHandle();
 			goParent = oParent;
 			// Both bars start on a 0–100 scale until SetCurrentMinMax or SetTotalMinMax changes
 			// it.

@@ -447,7 +447,6 @@ namespace DbTool
 			// 
 			this.AutoScaleBaseSize = new Size(5, 13);
 			this.ClientSize = new Size(600, 372);
-			this.ControlBox = false;
 			this.Controls.AddRange(new Control[] {
 				this.btnCancel,
 				this.btnUpload,

@@ -57,7 +57,7 @@ namespace DbTool
 			Registry.UseCreateDate = this.chkUseCreateDate.Checked;
 			Registry.UseFileNameAsDesc = this.chkUseFileNameAsDesc.Checked;
 			Registry.PromptForDelete = this.chkPromptForDelete.Checked;
-			//x
+			Registry.Interactive = this.chkInteractive.Checked;
 			Registry.SqlTimeOut = sqlTimeOut;
 			Registry.RetryAttempts = retryAttempts;
 			this.DialogResult = DialogResult.OK;

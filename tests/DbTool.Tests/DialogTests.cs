@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
-using System.Reflection;
 using System.Windows.Forms;
 using DbTool;
 using Xunit;
+using static DbTool.Tests.TestSupport;
 
 namespace DbTool.Tests
 {
@@ -14,12 +14,7 @@ namespace DbTool.Tests
 	/// </summary>
 	public class DialogTests
 	{
-		private const string TestRegistryPath = @"Software\DbToolTests\Options";
-
-		private static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-		}
+		private const string TestRegistryPath = RegistryRoot + "Options";
 
 		private static DialogResult ShowAndDo(Form form, Action userActions)
 		{

@@ -40,9 +40,11 @@ namespace DbTool.Tests
 		public static DataStorage SignIn(string name)
 		{
 			frmLogin login = new frmLogin(LoginSettings(name, "photos1"), RegistryRoot + name, true);
-			if (login.ShowDialog() != DialogResult.OK)
+			DialogResult result = DialogResult.None;
+			List<string> messages = CloseMessageBoxes(() => result = login.ShowDialog(), login);
+			if (result != DialogResult.OK)
 			{
-				throw new InvalidOperationException("sign-in failed");
+				throw new InvalidOperationException("sign-in failed: " + string.Join(" ", messages));
 			}
 			return login.Storage;
 		}

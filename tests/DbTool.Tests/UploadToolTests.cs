@@ -65,9 +65,7 @@ namespace DbTool.Tests
 			storage.AddToAlbumList("No such album");
 			ImageInfo info = new ImageInfo(storage);
 			info.ProcessNewRecords();
-			DualProgressForm progress = new DualProgressForm(null);
-			IntPtr handle = progress.Handle;
-			Insert insert = new Insert(storage.DbConnectString, progress, 30);
+			Insert insert = new Insert(storage.DbConnectString, new DualProgressForm(null), 30);
 			bool success = true;
 
 			var messages = CloseMessageBoxes(() => success = insert.Image(info.ImageData[0]));
