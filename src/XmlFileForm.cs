@@ -570,8 +570,8 @@ namespace DbTool
 
 		private void btnRemoveImage_Click(object sender, System.EventArgs e)
 		{
-			// The photo is only flagged and stays in completeInfoStruct, so it is still written to
-			// the XML by createXmlFile.
+			// The photo is only flagged and stays in completeInfoStruct; createXmlFile leaves it
+			// out of the XML.
 			this.completeInfoStruct[this.currentImageId].bUploadImage = false;			
 			// This counts the photos still marked for upload. It reaches 0 when the last one is
 			// removed, and then the dialog closes.
@@ -665,9 +665,9 @@ namespace DbTool
 		}
 
 		/// <summary>
-		/// Adds one file element per photo, in list order, with children in a fixed order. A photo
-		/// not stepped to yet is written with the defaults in infoToUse and its own file name, as
-		/// SetupImage would have filled it.
+		/// Adds one file element per photo still marked (bUploadImage), in list order, with children
+		/// in a fixed order. A photo not stepped to yet is written with the defaults in infoToUse
+		/// and its own file name, as SetupImage would have filled it.
 		/// </summary>
 		private void createXmlFile(XmlDocument xmlDoc)
 		{
@@ -688,6 +688,10 @@ namespace DbTool
 			//we create a new node called entry that will be added to the root node
 			foreach(XmlFileForm.infoStruct info in this.completeInfoStruct)
 			{
+				if(!info.bUploadImage)
+				{
+					continue;
+				}
 				XmlElement entry = xmlDoc.CreateElement("file");
 				root.AppendChild(entry);
 				//we create all the childs nodes to the "entry" node

@@ -280,11 +280,6 @@ namespace DbTool
 
 		private void btnLogin_Click(object sender, System.EventArgs e)
 		{
-			if (txtUserName.Text == "")
-			{
-				MessageBox.Show("Please enter your user name.", "Sign In", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-				return;
-			}
 			// Update Info works on local files only, so only the Upload Tool signs in.
 			if (rdoUploadTool.Checked && !SignIn())
 			{

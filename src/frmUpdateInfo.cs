@@ -57,6 +57,8 @@ namespace DbTool
 			InitializeComponent();
 			Registry = RegistryObj;
 			iFormType = iFormTypeDef;
+			// Fills the Source list as Refresh Info does.
+			btnResetInfo_Click(this, EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -564,8 +566,14 @@ namespace DbTool
 		{
 		}
 
+		/// <summary>
+		/// Update Info has no database, so only the Source list is filled, with the Upload Tool's
+		/// entries. The leading empty item lets the drop-down-only list have no source selected.
+		/// </summary>
 		private void btnResetInfo_Click(object sender, System.EventArgs e) 
 		{
+			this.cmbSource.Items.Clear();
+			this.cmbSource.Items.AddRange(new object[]{"", "camera", "emailed", "internet", "Newspaper", "scanned"});
 		}
 
 		private void btnOptions_Click(object sender, System.EventArgs e) 

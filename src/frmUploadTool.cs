@@ -597,8 +597,10 @@ namespace DbTool
             // An empty field counts as valid and shows no message.
             if (sString != "")
             {
-                // Only all-digit text is checked against the range.
-                if (IsNumeric(sString))
+                // Text that is not all digits is invalid; all-digit text is checked against the
+                // range.
+                flag = IsNumeric(sString);
+                if (flag)
                 {
                     int value = Convert.ToInt16(sString);
                     if ((value < iMinRange) || (value > iMaxRange))

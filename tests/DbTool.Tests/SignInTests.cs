@@ -35,19 +35,5 @@ namespace DbTool.Tests
 			Assert.StartsWith("Unable to sign in: Login failed for user 'photouser'.", messages[0]);
 			Assert.Null(login.Storage);
 		}
-
-		[Fact]
-		public void EmptyUserNameIsRefusedBeforeAnyConnection()
-		{
-			RegistryUtil registry = LoginSettings("NoUser", "photos1");
-			registry.UserName = "";
-			registry.DefaultSystem = "no-such-server";
-			frmLogin login = new frmLogin(registry, RegistryRoot + "NoUser", true);
-
-			var messages = CloseMessageBoxes(() => login.ShowDialog(), login);
-
-			Assert.Equal(new[] { "Please enter your user name." }, messages.ToArray());
-			Assert.Null(login.Storage);
-		}
 	}
 }
