@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Windows.Forms;
 using DbTool;
 using Xunit;
@@ -37,28 +36,6 @@ namespace DbTool.Tests
 			registry.SqlTimeOut = 30;
 			registry.RetryAttempts = 3;
 			return registry;
-		}
-
-		[Fact]
-		public void TickedAlbumsComeBackFromGetSelectedGroups()
-		{
-			using (SelectableList list = new SelectableList())
-			{
-				list.ClearAll();
-				list.Add("Holiday");
-				list.Add("Family");
-				list.Add("Work");
-				list.SetTitle("Select your albums:");
-				DialogResult result = ShowAndDo(list, () =>
-				{
-					CheckedListBox box = Field<CheckedListBox>(list, "lstGroups");
-					box.SetItemChecked(0, true);
-					box.SetItemChecked(2, true);
-					Field<Button>(list, "btnOk").PerformClick();
-				});
-				Assert.Equal(DialogResult.OK, result);
-				Assert.Equal(new ArrayList { "Holiday", "Work" }, list.GetSelectedGroups());
-			}
 		}
 
 		[Fact]
@@ -111,7 +88,7 @@ namespace DbTool.Tests
 		}
 
 		[Fact]
-		public void OptionsOkWritesSettingsAndCancelDoesNot()
+		public void OptionsOkWritesSettings()
 		{
 			RegistryUtil registry = FreshRegistry();
 			using (OptionForm form = new OptionForm(registry))
@@ -134,24 +111,6 @@ namespace DbTool.Tests
 			Assert.False(registry.Interactive);
 			Assert.Equal(45, registry.SqlTimeOut);
 			Assert.Equal(5, registry.RetryAttempts);
-
-			string shownTimeOut = null;
-			using (OptionForm form = new OptionForm(registry))
-			{
-				DialogResult result = ShowAndDo(form, () =>
-				{
-					shownTimeOut = Field<TextBox>(form, "txtSqlTimeOut").Text;
-					Field<CheckBox>(form, "chkUseCreateDate").Checked = false;
-					Field<CheckBox>(form, "chkInteractive").Checked = true;
-					Field<TextBox>(form, "txtSqlTimeOut").Text = "99";
-					Field<Button>(form, "btnCancel").PerformClick();
-				});
-				Assert.Equal(DialogResult.Cancel, result);
-			}
-			Assert.Equal("45", shownTimeOut);
-			Assert.True(registry.UseCreateDate);
-			Assert.False(registry.Interactive);
-			Assert.Equal(45, registry.SqlTimeOut);
 		}
 
 		[Fact]

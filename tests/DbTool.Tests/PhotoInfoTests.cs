@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using System.Xml;
 using Xunit;
 using static DbTool.Tests.TestSupport;
@@ -29,26 +30,45 @@ namespace DbTool.Tests
 		}
 
 		[Fact]
-		public void XmlFileHoldsEveryPhotoWithDefaultsForThoseNotSteppedTo()
+		public void UpdateInfoSavesThePhotosNotRemovedWithTheChosenSource()
 		{
 			string dir = NewFolder();
-			string first = NoiseGif(dir, "first.gif");
-			string second = NoiseGif(dir, "second.gif");
-			XmlFileForm form = new XmlFileForm(0, new string[] { first, second });
-			form.infoToUse = new XmlFileForm.infoStruct { sTitle = "Fjord", sEvent = "Trip", sEvent2 = "", sSource = "camera", sLocation = "Bergen", sCountry = "Norway", sDay = "1", sMonth = "2", sYear = "2003", sPeople = "Anna", sDescription = "" };
-			form.SetupImage();
+			string[] files = { NoiseGif(dir, "a.gif"), NoiseGif(dir, "b.gif"), NoiseGif(dir, "c.gif") };
+			string xmlFile = Path.Combine(dir, "info.xml");
+			frmUpdateInfo form = new frmUpdateInfo(0, new RegistryUtil(RegistryRoot + "Update"));
+			form.Show();
+			Field<ComboBox>(form, "cmbSource").SelectedItem = "scanned";
+			Field<TextBox>(form, "txtTitle").Text = "Fjord";
+			Field<TextBox>(form, "txtSelectFiles").Text = string.Join(";", files) + ";";
+
+			using (WhenShown("DialogForm", dialog =>
+			{
+				object saveDialog = Field<object>(dialog, "owner");
+				Field<ComboBox>(saveDialog, "fileNameComboBox").Text = xmlFile;
+				Field<Button>(saveDialog, "openSaveButton").PerformClick();
+			}))
+			using (WhenShown("XmlFileForm", editor =>
+			{
+				// Removes a.gif and steps to b.gif; c.gif is never shown.
+				Field<Button>(editor, "btnRemoveImage").PerformClick();
+				Field<Button>(editor, "btnOk").PerformClick();
+				Field<Button>(editor, "btnCancelAll").PerformClick();
+			}))
+			{
+				Field<Button>(form, "btnAction").PerformClick();
+			}
+
 			XmlDocument xmlDoc = new XmlDocument();
-			xmlDoc.LoadXml("<pictures></pictures>");
-
-			Call(form, "createXmlFile", xmlDoc);
-
-			XmlNodeList files = xmlDoc.SelectNodes("/pictures/file");
-			Assert.Equal(2, files.Count);
-			Assert.Equal("first.gif", files[0]["filename"].InnerText);
-			Assert.Equal("second.gif", files[1]["filename"].InnerText);
-			Assert.Equal("Fjord", files[1]["title"].InnerText);
-			Assert.Equal("2003", files[1]["year"].InnerText);
-			form.Dispose();
+			xmlDoc.Load(xmlFile);
+			XmlNodeList entries = xmlDoc.SelectNodes("/pictures/file");
+			Assert.Equal(2, entries.Count);
+			Assert.Equal("b.gif", entries[0]["filename"].InnerText);
+			Assert.Equal("c.gif", entries[1]["filename"].InnerText);
+			Assert.Equal("Fjord", entries[1]["title"].InnerText);
+			foreach (XmlNode entry in entries)
+			{
+				Assert.Equal("scanned", entry["source"].InnerText);
+			}
 		}
 	}
 }

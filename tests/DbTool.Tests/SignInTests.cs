@@ -13,8 +13,12 @@ namespace DbTool.Tests
 		public void SeedUserSignsInAndFillsTheStorage()
 		{
 			frmLogin login = new frmLogin(LoginSettings("SignIn", "photos1"), RegistryRoot + "SignIn", true);
+			DialogResult result = DialogResult.None;
 
-			Assert.Equal(DialogResult.OK, login.ShowDialog());
+			var messages = CloseMessageBoxes(() => result = login.ShowDialog(), login);
+
+			Assert.Empty(messages);
+			Assert.Equal(DialogResult.OK, result);
 			Assert.True(login.OpenUploadTool);
 			Assert.Equal(1, login.Storage.UserId);
 			Assert.Equal("photouser", login.Storage.UserName);

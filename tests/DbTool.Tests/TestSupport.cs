@@ -50,10 +50,11 @@ namespace DbTool.Tests
 		}
 
 		/// <summary>
-		/// Runs body while a timer closes every message box, and returns their texts. With
-		/// closeAfter given, that form is closed too once a message box was seen.
+		/// Runs body while a timer closes every message box, or answers it with answer, and
+		/// returns their texts. With closeAfter given, that form is closed too once a message box
+		/// was seen.
 		/// </summary>
-		public static List<string> CloseMessageBoxes(Action body, Form closeAfter = null)
+		public static List<string> CloseMessageBoxes(Action body, Form closeAfter = null, DialogResult answer = DialogResult.None)
 		{
 			List<string> messages = new List<string>();
 			Timer timer = new Timer();
@@ -70,7 +71,10 @@ namespace DbTool.Tests
 					if (form.GetType().Name == "MessageBoxForm")
 					{
 						messages.Add(Field<string>(form, "msgbox_text"));
-						form.Close();
+						if (answer == DialogResult.None)
+							form.Close();
+						else
+							form.DialogResult = answer;
 					}
 					else if (form == closeAfter && messages.Count > 0)
 					{
@@ -88,6 +92,30 @@ namespace DbTool.Tests
 				timer.Dispose();
 			}
 			return messages;
+		}
+
+		/// <summary>
+		/// Runs act once on the first visible form whose type has the given name. The timer keeps
+		/// looking inside any modal loop until then; dispose it when done.
+		/// </summary>
+		public static Timer WhenShown(string typeName, Action<Form> act)
+		{
+			Timer timer = new Timer();
+			timer.Interval = 10;
+			timer.Tick += delegate
+			{
+				foreach (Form form in Application.OpenForms)
+				{
+					if (form.GetType().Name == typeName && form.Visible)
+					{
+						timer.Stop();
+						act(form);
+						return;
+					}
+				}
+			};
+			timer.Start();
+			return timer;
 		}
 
 		public static T Field<T>(object o, string name)

@@ -40,7 +40,15 @@ namespace DbTool.Tests
 			Field<ComboBox>(form, "cmbEvent").Text = "Regatta";
 			// Typed by hand in the box's own format, with the trailing ';'.
 			Field<TextBox>(form, "txtSelectFiles").Text = file + ";";
-			storage.AddToAlbumList("Family");
+			using (WhenShown("SelectableList", list =>
+			{
+				CheckedListBox albums = Field<CheckedListBox>(list, "lstGroups");
+				albums.SetItemChecked(albums.Items.IndexOf("Family"), true);
+				Field<Button>(list, "btnOk").PerformClick();
+			}))
+			{
+				Field<Button>(form, "btnSelectAlbums").PerformClick();
+			}
 
 			var messages = CloseMessageBoxes(() => Field<Button>(form, "btnUpload").PerformClick());
 			form.Close();
@@ -54,6 +62,70 @@ namespace DbTool.Tests
 			Assert.Equal(DBNull.Value, Scalar(storage, "Select Description from Images where ImageID = @v", imageId));
 			Assert.Equal(File.ReadAllBytes(file), (byte[])Scalar(storage, "Select BlobData from ImageBlobs where ImageID = @v", imageId));
 			Assert.Equal("Family", Scalar(storage, "Select AlbumName from Albums B, AlbumImages A where A.AlbumID = B.AlbumID and A.ImageID = @v", imageId));
+		}
+
+		[Fact]
+		public void CancelledUploadLeavesNoRowAndKeepsTheFile()
+		{
+			DataStorage storage = SignIn("Cancel");
+			string file = NoiseGif(NewFolder(), "Cancelled.gif");
+			// Trailing bytes after the GIF give the file many chunks to upload.
+			using (FileStream stream = new FileStream(file, FileMode.Append))
+			{
+				stream.Write(new byte[300000], 0, 300000);
+			}
+			frmUploadTool form = new frmUploadTool(storage, new RegistryUtil(RegistryRoot + "Cancel"));
+			form.Show();
+			Field<TextBox>(form, "txtSelectFiles").Text = file + ";";
+			bool pressed = false;
+			// Cancel is pressed from inside the worker's first progress step after a chunk, so the
+			// worker waits until the question is answered.
+			Timer watch = WhenShown("DualProgressForm", progress =>
+			{
+				ProgressBar bar = Field<ProgressBar>(progress, "pbrCurrentProgress");
+				bar.Invalidated += delegate
+				{
+					if (!pressed && bar.Value > 0)
+					{
+						pressed = true;
+						Field<Button>(progress, "btnCancelUpload").PerformClick();
+					}
+				};
+			});
+
+			var messages = CloseMessageBoxes(() => Field<Button>(form, "btnUpload").PerformClick(), null, DialogResult.Yes);
+			watch.Dispose();
+			form.Close();
+
+			Assert.Equal(new[] { "Are you sure you want to cancel uploading photos?", "The upload was cancelled." }, messages.ToArray());
+			Assert.Equal(0L, Convert.ToInt64(Scalar(storage, "Select count(*) from Images where FileName = @v", file)));
+			Assert.Equal(0L, Convert.ToInt64(Scalar(storage, "Select count(*) from ImageBlobs where ImageID not in (Select ImageID from Images) and @v = 0", 0)));
+			Assert.True(File.Exists(file));
+		}
+
+		[Fact]
+		public void UploadedFilesAreDeletedWithoutAsking()
+		{
+			DataStorage storage = SignIn("Delete");
+			RegistryUtil registry = new RegistryUtil(RegistryRoot + "Delete");
+			registry.PromptForDelete = false;
+			registry.Interactive = false;
+			string dir = NewFolder();
+			string[] files = { NoiseGif(dir, "first.gif"), NoiseGif(dir, "second.gif") };
+			frmUploadTool form = new frmUploadTool(storage, registry);
+			form.Show();
+			Field<TextBox>(form, "txtSelectFiles").Text = files[0] + ";" + files[1] + ";";
+			Field<CheckBox>(form, "chkDeleteAfterUpload").Checked = true;
+
+			var messages = CloseMessageBoxes(() => Field<Button>(form, "btnUpload").PerformClick());
+			form.Close();
+
+			Assert.Equal(new[] { "Number of files uploaded successfully: 2" }, messages.ToArray());
+			foreach (string file in files)
+			{
+				Assert.False(File.Exists(file));
+				Assert.Equal(1L, Convert.ToInt64(Scalar(storage, "Select count(*) from Images where FileName = @v", file)));
+			}
 		}
 
 		[Fact]
@@ -92,6 +164,22 @@ namespace DbTool.Tests
 			Assert.Contains((object)"Relatives", Items(form, "cmbPhotoGroup"));
 			Assert.Equal(new ArrayList { "Friends", "Relatives" }, storage.GetGroupsArray());
 			form.Dispose();
+		}
+
+		[Fact]
+		public void LettersInADateBoxAreInvalid()
+		{
+			frmUploadTool form = new frmUploadTool(SignIn("Date"), new RegistryUtil(RegistryRoot + "Date"));
+			form.Show();
+			TextBox day = Field<TextBox>(form, "txtDay");
+			day.Text = "ab";
+
+			var messages = CloseMessageBoxes(() => Call(day, "OnLeave", EventArgs.Empty));
+			bool exactEnabled = Field<CheckBox>(form, "chkDateExact").Enabled;
+			form.Close();
+
+			Assert.Equal(new[] { "Date format is invalid.  Valid range is 1 - 31." }, messages.ToArray());
+			Assert.False(exactEnabled);
 		}
 
 		[Fact]
