@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds DbTool and the SQL Server stand-in, starts the stand-in on 127.0.0.1:1433 with the
-# database file data/photos.db, waits until it listens, then starts DbTool (under Xvfb when there is no display).
+# database file data/photos.db, waits until it listens, then starts DbTool (under Xvfb when
+# there is no display).
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build -nologo -v q stubs/SqlServer/SqlServer.csproj

@@ -99,7 +99,7 @@ namespace DbTool.Tests
 
 			Assert.Equal(new[] { "Are you sure you want to cancel uploading photos?", "The upload was cancelled." }, messages.ToArray());
 			Assert.Equal(0L, Convert.ToInt64(Scalar(storage, "Select count(*) from Images where FileName = @v", file)));
-			Assert.Equal(0L, Convert.ToInt64(Scalar(storage, "Select count(*) from ImageBlobs where ImageID not in (Select ImageID from Images) and @v = 0", 0)));
+			Assert.Equal(0L, Convert.ToInt64(SqlHelper.ExecuteScalar(storage.DbConnectString, CommandType.Text, "Select count(*) from ImageBlobs where ImageID not in (Select ImageID from Images)")));
 			Assert.True(File.Exists(file));
 		}
 
