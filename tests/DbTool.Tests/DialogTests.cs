@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using DbTool;
 using Xunit;
@@ -17,11 +18,8 @@ namespace DbTool.Tests
 
 		private static DialogResult ShowAndDo(Form form, Action userActions)
 		{
-			using (Timer timer = new Timer())
+			using (WhenShown(form.GetType().Name, shown => userActions()))
 			{
-				timer.Interval = 50;
-				timer.Tick += (s, e) => { timer.Stop(); userActions(); };
-				timer.Start();
 				return form.ShowDialog();
 			}
 		}
@@ -117,39 +115,21 @@ namespace DbTool.Tests
 		public void OptionsRefuseNonNumberTimeOutAndStayOpen()
 		{
 			RegistryUtil registry = FreshRegistry();
-			bool messageClosed = false;
+			List<string> messages = null;
 			bool stillOpen = false;
 			using (OptionForm form = new OptionForm(registry))
-			using (Timer closer = new Timer())
 			{
-				// The message box is modal, so it is closed from this timer: any other visible form.
-				closer.Interval = 100;
-				closer.Tick += (s, e) =>
-				{
-					foreach (Form open in Application.OpenForms)
-					{
-						if (!(open is OptionForm) && open.Visible)
-						{
-							closer.Stop();
-							messageClosed = true;
-							open.Close();
-							return;
-						}
-					}
-				};
 				DialogResult result = ShowAndDo(form, () =>
 				{
 					Field<CheckBox>(form, "chkUseCreateDate").Checked = true;
 					Field<TextBox>(form, "txtSqlTimeOut").Text = "abc";
-					closer.Start();
-					Field<Button>(form, "btnOk").PerformClick();
-					closer.Stop();
+					messages = CloseMessageBoxes(() => Field<Button>(form, "btnOk").PerformClick());
 					stillOpen = form.Visible && form.DialogResult == DialogResult.None;
 					Field<Button>(form, "btnCancel").PerformClick();
 				});
 				Assert.Equal(DialogResult.Cancel, result);
 			}
-			Assert.True(messageClosed);
+			Assert.Single(messages);
 			Assert.True(stillOpen);
 			Assert.False(registry.UseCreateDate);
 			Assert.Equal(30, registry.SqlTimeOut);
