@@ -77,11 +77,12 @@ namespace DbTool
 			{
 				//try to read EXIF data, or get file creation date
 				int DateTimeId = 0x9003;
+				Image bit = null;
 				
 				try
 				{
 					DateTimeId = 0x9003;
-					Image bit = Image.FromFile(ImageData[iId].sFileName);
+					bit = Image.FromFile(ImageData[iId].sFileName);
 					System.DateTime FileTime = File.GetCreationTime(Storage.FileNames[iId]);
 					int[] ids = bit.PropertyIdList;
 					// Sets the file time first, so it stays the value when the image has no date
@@ -114,6 +115,11 @@ namespace DbTool
 					// Any failure to open or parse the image falls back to the file creation time.
 					System.DateTime FileTime = File.GetCreationTime(Storage.FileNames[iId]);
 					ImageData[iId].dtCreationDateTime = FileTime;
+				}
+				finally
+				{
+					// The image is only opened for its date tag, so it is released here.
+					if (bit != null) bit.Dispose();
 				}
 
 				if (bUseCreationDate)

@@ -36,6 +36,7 @@ namespace DbTool
 			sYear = newInfo.sYear;
 			sPhotoGroup = newInfo.sPhotoGroup;
 			alAlbums = newInfo.alAlbums;
+			dtCreationDateTime = newInfo.dtCreationDateTime;
 		}
 
 		/// <summary>

@@ -55,6 +55,7 @@ namespace DbTool
 		public bool Image (ImageStruct infPicInfo)
 		{
 			bool Success = false;
+			SqlConnection con = null;
 
 			try
 			{
@@ -80,7 +81,6 @@ namespace DbTool
 				// PHASE 1: We insert metadata for this image
 				// ***********************************************
 
-					SqlConnection con;
 					con = new SqlConnection(_connectString);
 					con.Open();
 
@@ -131,6 +131,7 @@ namespace DbTool
 					iWidth = oSourceImage.Width;
 					iHeight = oSourceImage.Height;
 					iResolution =  (int) oSourceImage.HorizontalResolution;
+					oSourceImage.Dispose();
 
 					// get the file size in bytes
 					FileStream fsFileStream = new FileStream( infPicInfo.sFileName,
@@ -302,6 +303,11 @@ namespace DbTool
 			}
 			finally
 			{
+				// Phase 1's connection is also closed when its insert throws.
+				if( con != null )
+				{
+					con.Close();
+				}
 				if( ! Success )
 				{
 					this.Undo( infPicInfo );
@@ -503,9 +509,11 @@ namespace DbTool
 						MessageBox.Show( "Binary upload file open: " + ex.Message, "Upload Error", MessageBoxButtons.OK, MessageBoxIcon.Information );
 					}
 				}
-				// Close is skipped when a cancel or a failed chunk returns early from inside the
-				// try block above.
-				brFile.Close();
+				finally
+				{
+					// Also reached when a cancel or a failed chunk returns early from the try block.
+					brFile.Close();
+				}
 			}
 			catch (Exception ex)
 			{

@@ -1,4 +1,6 @@
 using System;
+using System.Security.Cryptography;
+using System.Text;
 using Microsoft.Win32;
 
 namespace DbTool
@@ -242,13 +244,24 @@ namespace DbTool
                 gkKey.SetValue("RememberPassword", value);
             }
         }
+        /// <summary>
+        /// The password is kept encrypted for the current Windows user (DPAPI), as Base64. A value
+        /// that does not decrypt, such as one stored as plain text, reads as no password.
+        /// </summary>
         public string DatabasePwd
         {
             get
             {
                 if (gkKey.GetValue("DatabasePwd") != null)
                 {
-                    return gkKey.GetValue("DatabasePwd").ToString();
+                    try
+                    {
+                        return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(gkKey.GetValue("DatabasePwd").ToString()), null, DataProtectionScope.CurrentUser));
+                    }
+                    catch (Exception)
+                    {
+                        return "";
+                    }
                 }
                 else
                 {
@@ -257,7 +270,7 @@ namespace DbTool
             }
             set
             {
-                gkKey.SetValue("DatabasePwd", value);
+                gkKey.SetValue("DatabasePwd", Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser)));
             }
         }
         public bool LoginAutomatically

@@ -163,20 +163,20 @@ namespace DbTool
 				bool bCentre = false;
 				using (Image img = Image.FromFile(sFileName))
 				{
-					// Scales the longer side to the default box size. For a 4000x3000 photo in the
-					// 216x200 box, the thumbnail is 216 wide and 200*3000/4000 = 150 high. Square
-					// images are treated as landscape.
-					if(img.Width>=img.Height) // landscape
+					// Scales the photo, keeping its aspect ratio, until its width or its height
+					// meets the default box size. For a 4000x3000 photo in the 216x200 box, the
+					// thumbnail is 216 wide and 216*3000/4000 = 162 high. A photo at least as wide
+					// for its height as the box is treated as landscape.
+					if(img.Width*defaultPbxHeight>=img.Height*defaultPbxWidth) // landscape
 					{
 						iImgWidth = defaultPbxWidth;
 						// The multiplication happens before the integer division, so precision is
-						// not lost. Wide images therefore end up shorter than the box, never
-						// taller.
-						iImgHeight = Convert.ToInt32(defaultPbxHeight * img.Height/img.Width);
+						// not lost. Wide images therefore end up no taller than the box.
+						iImgHeight = Convert.ToInt32(defaultPbxWidth * img.Height/img.Width);
 					}
 					else //portrait
 					{
-						iImgWidth = Convert.ToInt32(defaultPbxWidth * img.Width/img.Height);
+						iImgWidth = Convert.ToInt32(defaultPbxHeight * img.Width/img.Height);
 						iImgHeight = defaultPbxHeight;
 						bCentre=true;
 					}
@@ -185,7 +185,10 @@ namespace DbTool
 					// at the end of the using block. That release also unlocks the file for
 					// Rotate90.
 					Image imgThumb = img.GetThumbnailImage(iImgWidth, iImgHeight, null, System.IntPtr.Zero);
+					// The previous thumbnail is released once the new one has replaced it.
+					Image imgOld = this.pbxThumbnail.Image;
 					this.pbxThumbnail.Image = imgThumb;
+					if(imgOld != null) imgOld.Dispose();
 					this.pbxThumbnail.Width = iImgWidth;
 					this.pbxThumbnail.Height = iImgHeight;
 				}

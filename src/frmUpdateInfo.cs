@@ -517,6 +517,7 @@ namespace DbTool
 			// Abort comes from the details editor and closes this window as well; any other result
 			// keeps this window showing for another batch.
 			DialogResult result = imageInf.ShowDialog();
+			imageInf.Dispose();
 
 			if(result == DialogResult.Abort)
 			{
@@ -578,7 +579,9 @@ namespace DbTool
 
 		private void btnOptions_Click(object sender, System.EventArgs e) 
 		{
-			new OptionForm(this.Registry).ShowDialog();
+			OptionForm options = new OptionForm(this.Registry);
+			options.ShowDialog();
+			options.Dispose();
 		}
 
 		private void btnFileBrowse_Click(object sender, System.EventArgs e) 

@@ -121,35 +121,47 @@ namespace DbTool
             bool flag = false;
             frmTransferInfo info = new frmTransferInfo();
             info.Show();
-            this.ResetSpecifiedComboBox((int)eComboBoxes.Source);
-            info.txtInfoBox.Text = _prefixString + "Getting album information.";
-            info.Refresh();
-            this.ResetSpecifiedComboBox((int)eComboBoxes.Album);
-            this.ResetSpecifiedComboBox((int)eComboBoxes.Album2);
-            info.txtInfoBox.Text = _prefixString + "Getting event information.";
-            info.Refresh();
-            this.ResetSpecifiedComboBox((int)eComboBoxes.Event);
-            info.txtInfoBox.Text = _prefixString + "Getting event group information.";
-            info.Refresh();
-            this.ResetSpecifiedComboBox((int)eComboBoxes.Event2);
-            info.txtInfoBox.Text = _prefixString + "Getting country information.";
-            info.Refresh();
-            this.ResetSpecifiedComboBox((int)eComboBoxes.Country);
-            info.txtInfoBox.Text = _prefixString + "Getting location information.";
-            info.Refresh();
-            this.ResetSpecifiedComboBox((int)eComboBoxes.Location);
-            info.txtInfoBox.Text = _prefixString + "Getting people information.";
-            info.Refresh();
-            this.ResetSpecifiedComboBox((int)eComboBoxes.People);
-            info.txtInfoBox.Text = _prefixString + "Getting photo group information.";
-            info.Refresh();
-            this.ResetSpecifiedComboBox((int)eComboBoxes.PhotoGroup);
-            // The group and album lists are loaded after the combo boxes, while the info window is
-            // still open.
-            this.GetGroupInfo();
-            this.GetAlbumInfo();
-            info.Close();
-            info.Dispose();
+            try
+            {
+                this.ResetSpecifiedComboBox((int)eComboBoxes.Source);
+                info.txtInfoBox.Text = _prefixString + "Getting album information.";
+                info.Refresh();
+                this.ResetSpecifiedComboBox((int)eComboBoxes.Album);
+                this.ResetSpecifiedComboBox((int)eComboBoxes.Album2);
+                info.txtInfoBox.Text = _prefixString + "Getting event information.";
+                info.Refresh();
+                this.ResetSpecifiedComboBox((int)eComboBoxes.Event);
+                info.txtInfoBox.Text = _prefixString + "Getting event group information.";
+                info.Refresh();
+                this.ResetSpecifiedComboBox((int)eComboBoxes.Event2);
+                info.txtInfoBox.Text = _prefixString + "Getting country information.";
+                info.Refresh();
+                this.ResetSpecifiedComboBox((int)eComboBoxes.Country);
+                info.txtInfoBox.Text = _prefixString + "Getting location information.";
+                info.Refresh();
+                this.ResetSpecifiedComboBox((int)eComboBoxes.Location);
+                info.txtInfoBox.Text = _prefixString + "Getting people information.";
+                info.Refresh();
+                this.ResetSpecifiedComboBox((int)eComboBoxes.People);
+                info.txtInfoBox.Text = _prefixString + "Getting photo group information.";
+                info.Refresh();
+                this.ResetSpecifiedComboBox((int)eComboBoxes.PhotoGroup);
+                // The group and album lists are loaded after the combo boxes, while the info window is
+                // still open.
+                this.GetGroupInfo();
+                this.GetAlbumInfo();
+            }
+            catch (Exception exception)
+            {
+                // A failed list query is reported here, so the constructor still sets up the
+                // window and Refresh Info does not end in an unhandled exception.
+                MessageBox.Show("Unable to update all database information" + exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+            finally
+            {
+                info.Close();
+                info.Dispose();
+            }
             return flag;
         }
 
@@ -880,7 +892,9 @@ namespace DbTool
 
         private void btnOptions_Click(object sender, EventArgs e)
         {
-            DialogResult result = new OptionForm(this.Registry).ShowDialog();
+            OptionForm options = new OptionForm(this.Registry);
+            DialogResult result = options.ShowDialog();
+            options.Dispose();
             if (result == DialogResult.OK)
             {
                 this.CheckFormAffectingOptions();
@@ -889,11 +903,12 @@ namespace DbTool
 
         private void GetGroupInfo()
         {
+            SqlDataReader reader = null;
             try
             {
                 SqlParameter[] parameters = new SqlParameter[] { new SqlParameter("@CurrentUserId", SqlDbType.Int) };
                 parameters[0].Value = this.Storage.UserId;
-                SqlDataReader reader = SqlHelper.ExecuteReader(this.Storage.DbConnectString, CommandType.StoredProcedure, "Groups_GetGroupsByUserId", parameters);
+                reader = SqlHelper.ExecuteReader(this.Storage.DbConnectString, CommandType.StoredProcedure, "Groups_GetGroupsByUserId", parameters);
                 while (reader.Read())
                 {
                     string item = reader.GetString(2);
@@ -904,6 +919,14 @@ namespace DbTool
             catch (Exception exception)
             {
                 MessageBox.Show("Can't get group info" + exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+            finally
+            {
+                // Also closes the reader, and so its connection, when reading a row throws.
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 

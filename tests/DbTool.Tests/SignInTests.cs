@@ -12,7 +12,8 @@ namespace DbTool.Tests
 		[Fact]
 		public void SeedUserSignsInAndFillsTheStorage()
 		{
-			frmLogin login = new frmLogin(LoginSettings("SignIn", "photos1"), RegistryRoot + "SignIn", true);
+			RegistryUtil settings = LoginSettings("SignIn", "photos1");
+			frmLogin login = new frmLogin(settings, RegistryRoot + "SignIn", true);
 			DialogResult result = DialogResult.None;
 
 			var messages = CloseMessageBoxes(() => result = login.ShowDialog(), login);
@@ -24,6 +25,8 @@ namespace DbTool.Tests
 			Assert.Equal("photouser", login.Storage.UserName);
 			Assert.Equal(Server, login.Storage.DbIpAddress);
 			Assert.Equal(RegistryRoot + "SignIn", login.Storage.RegistryPath);
+			// The remembered password that signed in is not stored as typed.
+			Assert.NotEqual("photos1", settings.gkKey.GetValue("DatabasePwd"));
 		}
 
 		[Fact]
