@@ -205,7 +205,7 @@ namespace DbTool
             this.lblSelectFile = new Label();
             this.btnResetInfo = new Button();
             this.grpUploadInfo.SuspendLayout();
-            base.SuspendLayout();
+            this.SuspendLayout();
             this.btnOptions.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.btnOptions.Location = new Point(608, 272);
             this.btnOptions.Name = "btnOptions";
@@ -478,23 +478,23 @@ namespace DbTool
             this.btnResetInfo.TabIndex = 22;
             this.btnResetInfo.Text = "&Refresh Info";
             this.btnResetInfo.Click += new EventHandler(this.btnResetInfo_Click);
-            base.AcceptButton = this.btnUpload;
-            base.AutoScaleBaseSize = new Size(5, 13);
-            base.CancelButton = this.btnQuit;
-            base.ClientSize = new Size(688, 525);
-            base.Controls.Add(this.btnResetInfo);
-            base.Controls.Add(this.grpUploadInfo);
-            base.Controls.Add(this.btnOptions);
-            base.Controls.Add(this.btnUpload);
-            base.Controls.Add(this.btnQuit);
-            base.Controls.Add(this.btnSignOut);
-            base.MinimumSize = new Size(650, 500);
-            base.Name = "frmUploadTool";
+            this.AcceptButton = this.btnUpload;
+            this.AutoScaleBaseSize = new Size(5, 13);
+            this.CancelButton = this.btnQuit;
+            this.ClientSize = new Size(688, 525);
+            this.Controls.Add(this.btnResetInfo);
+            this.Controls.Add(this.grpUploadInfo);
+            this.Controls.Add(this.btnOptions);
+            this.Controls.Add(this.btnUpload);
+            this.Controls.Add(this.btnQuit);
+            this.Controls.Add(this.btnSignOut);
+            this.MinimumSize = new Size(650, 500);
+            this.Name = "frmUploadTool";
             this.SizeGripStyle = SizeGripStyle.Hide;
             this.Text = "Upload Tool";
             this.grpUploadInfo.ResumeLayout(false);
             this.grpUploadInfo.PerformLayout();
-            base.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
 
         private void btnFileBrowse_Click(object sender, EventArgs e)
@@ -743,7 +743,7 @@ namespace DbTool
                             }
                             description.SetupThisImage(this.ImageData.ImageData[currentIndex], imageNumber, this.Storage.FileNames.Length, this.ImageData.ImageData[previousIndex]);
                             DialogResult result = description.ShowDialog();
-                            base.Refresh();
+                            this.Refresh();
                             // Yes and No save the edited fields before moving forward or back, so
                             // edits are kept while paging. OK saves and leaves the loop. Abort
                             // leaves without saving the current page and cancels the whole upload.
@@ -784,8 +784,8 @@ namespace DbTool
                     }
                     // The main form is hidden while reviewing results and uploading, and shown
                     // again at the end on both the valid and the invalid-file paths.
-                    base.Hide();
-                    base.Refresh();
+                    this.Hide();
+                    this.Refresh();
                     if (flag)
                     {
                         MessageBox.Show("No files were uploaded", "Upload Cancelled", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -844,7 +844,7 @@ namespace DbTool
                 {
                     MessageBox.Show("Not valid files to upload.", "File Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
-                base.Show();
+                this.Show();
                 this.txtSelectFiles.Focus();
                 this.txtSelectFiles.SelectAll();
             }
