@@ -118,7 +118,7 @@ namespace DbTool
         /// </summary>
         private bool DefaultAllUserInfo(string _prefixString)
         {
-            bool flag = false;
+            bool result = false;
             frmTransferInfo info = new frmTransferInfo();
             info.Show();
             try
@@ -162,7 +162,7 @@ namespace DbTool
                 info.Close();
                 info.Dispose();
             }
-            return flag;
+            return result;
         }
 
         private void InitializeComponent()
@@ -557,23 +557,23 @@ namespace DbTool
 
         private bool CheckFileNames()
         {
-            bool flag = false;
+            bool valid = false;
             // A list set by the dialog is used as is. Otherwise the typed text is split. Empty
-            // text leaves the flag false and the method returns false.
+            // text leaves the selection invalid and the method returns false.
             if (this.Storage.FileNames == null)
             {
                 if (this.txtSelectFiles.Text != "")
                 {
                     // The box's own format ends in ';', which is dropped so no entry is empty.
                     this.Storage.FileNames = this.txtSelectFiles.Text.TrimEnd(new char[] { ';' }).Split(';');
-                    flag = true;
+                    valid = true;
                 }
             }
             else
             {
-                flag = true;
+                valid = true;
             }
-            if (flag)
+            if (valid)
             {
                 // All files must exist, and then all must end in .gif or .jpg, case-insensitively.
                 // One bad entry rejects the whole selection.
@@ -582,51 +582,51 @@ namespace DbTool
                     FileInfo info = new FileInfo(fileName);
                     if (!info.Exists)
                     {
-                        flag = false;
+                        valid = false;
                         break;
                     }
                     info = null;
                 }
             }
-            if (flag)
+            if (valid)
             {
                 foreach (string fileName in this.Storage.FileNames)
                 {
                     string extension = Path.GetExtension(fileName).ToLower();
                     if ((extension != ".gif") && (extension != ".jpg"))
                     {
-                        flag = false;
+                        valid = false;
                         break;
                     }
                 }
             }
-            return flag;
+            return valid;
         }
 
         private bool CheckStringForNumRange(string sString, int iMinRange, int iMaxRange)
         {
-            bool flag = true;
+            bool valid = true;
             // An empty field counts as valid and shows no message.
             if (sString != "")
             {
                 // Text that is not all digits is invalid; all-digit text is checked against the
                 // range.
-                flag = IsNumeric(sString);
-                if (flag)
+                valid = IsNumeric(sString);
+                if (valid)
                 {
                     int value = Convert.ToInt16(sString);
                     if ((value < iMinRange) || (value > iMaxRange))
                     {
-                        flag = false;
+                        valid = false;
                     }
                 }
-                if (!flag)
+                if (!valid)
                 {
                     object[] messageParts = new object[] { "Date format is invalid.  Valid range is ", iMinRange, " - ", iMaxRange, "." };
                     MessageBox.Show(string.Concat(messageParts), "Invalid Date", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
             }
-            return flag;
+            return valid;
         }
 
         private static bool IsNumeric(string Source)
@@ -645,30 +645,30 @@ namespace DbTool
         {
             try
             {
-                bool flag = true;
+                bool valid = true;
                 // Ranges: day 1–31, month 1–12, year 1000–3000. Each failing field takes focus in
                 // turn, so the last failing field ends up focused.
                 if (!this.CheckStringForNumRange(this.txtDay.Text, 1, 31))
                 {
                     this.txtDay.Focus();
                     this.txtDay.SelectAll();
-                    flag = false;
+                    valid = false;
                 }
                 if (!this.CheckStringForNumRange(this.txtMonth.Text, 1, 12))
                 {
                     this.txtMonth.Focus();
                     this.txtMonth.SelectAll();
-                    flag = false;
+                    valid = false;
                 }
                 if (!this.CheckStringForNumRange(this.txtYear.Text, 1000, 3000))
                 {
                     this.txtYear.Focus();
                     this.txtYear.SelectAll();
-                    flag = false;
+                    valid = false;
                 }
                 // Exact date can be ticked only when at least one part is entered and all entered
                 // parts are in range. Otherwise it is cleared as well as disabled.
-                if ((((this.txtDay.Text != "") || (this.txtMonth.Text != "")) || (this.txtYear.Text != "")) && flag)
+                if ((((this.txtDay.Text != "") || (this.txtMonth.Text != "")) || (this.txtYear.Text != "")) && valid)
                 {
                     this.chkDateExact.Enabled = true;
                 }
@@ -716,7 +716,7 @@ namespace DbTool
         {
             try
             {
-                bool flag = false;
+                bool cancelled = false;
                 this.gbCancelUpload = false;
                 if (this.CheckFileNames())
                 {
@@ -764,7 +764,7 @@ namespace DbTool
                             }
                             else if (result == DialogResult.Abort)
                             {
-                                flag = true;
+                                cancelled = true;
                                 break;
                             }
                             // Index wrap-around. Going forward past the last record returns to 0,
@@ -786,7 +786,7 @@ namespace DbTool
                     // again at the end on both the valid and the invalid-file paths.
                     this.Hide();
                     this.Refresh();
-                    if (flag)
+                    if (cancelled)
                     {
                         MessageBox.Show("No files were uploaded", "Upload Cancelled", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     }
@@ -1166,12 +1166,12 @@ namespace DbTool
         {
             try
             {
-                DialogResult yes = DialogResult.Yes;
+                DialogResult result = DialogResult.Yes;
                 if (this.Registry.PromptForDelete)
                 {
-                    yes = MessageBox.Show("Are you sure you want to delete your files?", "Delete Files?", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                    result = MessageBox.Show("Are you sure you want to delete your files?", "Delete Files?", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 }
-                if (yes == DialogResult.Yes)
+                if (result == DialogResult.Yes)
                 {
                     // Only records that uploaded successfully and still exist on disk are deleted.
                     // Failed and skipped files stay.
