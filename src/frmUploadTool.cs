@@ -585,7 +585,6 @@ namespace DbTool
                         valid = false;
                         break;
                     }
-                    info = null;
                 }
             }
             if (valid)
@@ -622,8 +621,7 @@ namespace DbTool
                 }
                 if (!valid)
                 {
-                    object[] messageParts = new object[] { "Date format is invalid.  Valid range is ", iMinRange, " - ", iMaxRange, "." };
-                    MessageBox.Show(string.Concat(messageParts), "Invalid Date", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    MessageBox.Show("Date format is invalid.  Valid range is " + iMinRange + " - " + iMaxRange + ".", "Invalid Date", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
             }
             return valid;
@@ -809,13 +807,11 @@ namespace DbTool
                         }
                         else if (failureList != "")
                         {
-                            object[] errorParts = new object[] { "Number of files uploaded successfully: ", uploadCount, "\n\nThe following file(s) incurred errors while uploading: ", failureList };
-                            MessageBox.Show(string.Concat(errorParts), "Upload Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            MessageBox.Show("Number of files uploaded successfully: " + uploadCount + "\n\nThe following file(s) incurred errors while uploading: " + failureList, "Upload Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         }
                         else if ((uploadCount > 0) && (cancelledList != ""))
                         {
-                            object[] successParts = new object[] { "Number of files uploaded successfully: ", uploadCount, "\n\nThe following file(s) were not uploaded as requested: ", cancelledList };
-                            MessageBox.Show(string.Concat(successParts), "Upload Successful", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                            MessageBox.Show("Number of files uploaded successfully: " + uploadCount + "\n\nThe following file(s) were not uploaded as requested: " + cancelledList, "Upload Successful", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         }
                         else if (uploadCount > 0)
                         {
@@ -960,11 +956,10 @@ namespace DbTool
             {
                 frmTransferInfo info = new frmTransferInfo();
                 info.Show();
-                string str = "";
-                info.txtInfoBox.Text = str + "Getting people information.";
+                info.txtInfoBox.Text = "Getting people information.";
                 info.Refresh();
                 this.ResetSpecifiedComboBox((int)eComboBoxes.People);
-                info.txtInfoBox.Text = str + "Getting location information.";
+                info.txtInfoBox.Text = "Getting location information.";
                 info.Refresh();
                 this.ResetSpecifiedComboBox((int)eComboBoxes.Location);
                 info.Close();
@@ -1108,8 +1103,7 @@ namespace DbTool
                     {
                         progress++;
                         callback.SetTitleCount(progress, length);
-                        object[] args = new object[] { "Total progress - Uploading ", progress, " of ", length };
-                        format = string.Concat(args);
+                        format = "Total progress - Uploading " + progress + " of " + length;
                         callback.SetTotalText(format);
                         this.CurrentInsertObject = new Insert(this.Storage.DbConnectString, callback, sqlTimeOut);
                         // Each file gets at most RetryAttempts tries with a fresh Insert. If that
