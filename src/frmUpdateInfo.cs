@@ -17,7 +17,7 @@ namespace DbTool
 		private System.Windows.Forms.CheckBox chkDeleteAfterUpload;
 		private System.Windows.Forms.CheckBox chkUseFileNameAsTitle;
 		private System.Windows.Forms.CheckBox chkDateExact;
-		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.Label lblDate;
 		private System.Windows.Forms.Label lblDateFormat;
 		private System.Windows.Forms.CheckBox chkLocationExact;
 		private System.Windows.Forms.ComboBox cmbSource;
@@ -92,7 +92,7 @@ namespace DbTool
 			this.chkDeleteAfterUpload = new System.Windows.Forms.CheckBox();
 			this.chkUseFileNameAsTitle = new System.Windows.Forms.CheckBox();
 			this.chkDateExact = new System.Windows.Forms.CheckBox();
-			this.label1 = new System.Windows.Forms.Label();
+			this.lblDate = new System.Windows.Forms.Label();
 			this.lblDateFormat = new System.Windows.Forms.Label();
 			this.chkLocationExact = new System.Windows.Forms.CheckBox();
 			this.cmbSource = new System.Windows.Forms.ComboBox();
@@ -133,7 +133,7 @@ namespace DbTool
 			this.grpUploadInfo.Controls.Add(this.chkDeleteAfterUpload);
 			this.grpUploadInfo.Controls.Add(this.chkUseFileNameAsTitle);
 			this.grpUploadInfo.Controls.Add(this.chkDateExact);
-			this.grpUploadInfo.Controls.Add(this.label1);
+			this.grpUploadInfo.Controls.Add(this.lblDate);
 			this.grpUploadInfo.Controls.Add(this.lblDateFormat);
 			this.grpUploadInfo.Controls.Add(this.chkLocationExact);
 			this.grpUploadInfo.Controls.Add(this.cmbSource);
@@ -237,14 +237,14 @@ namespace DbTool
 			this.chkDateExact.TabIndex = 17;
 			this.chkDateExact.Text = "Exact?";
 			// 
-			// label1
+			// lblDate
 			// 
-			this.label1.Location = new System.Drawing.Point(144, 288);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(32, 16);
-			this.label1.TabIndex = 37;
-			this.label1.Text = "Date: ";
-			this.label1.TextAlign = System.Drawing.ContentAlignment.BottomLeft;
+			this.lblDate.Location = new System.Drawing.Point(144, 288);
+			this.lblDate.Name = "lblDate";
+			this.lblDate.Size = new System.Drawing.Size(32, 16);
+			this.lblDate.TabIndex = 37;
+			this.lblDate.Text = "Date: ";
+			this.lblDate.TextAlign = System.Drawing.ContentAlignment.BottomLeft;
 			// 
 			// lblDateFormat
 			// 

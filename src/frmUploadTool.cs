@@ -28,7 +28,7 @@ namespace DbTool
         private CheckBox chkDeleteAfterUpload;
         private CheckBox chkUseFileNameAsTitle;
         private CheckBox chkDateExact;
-        private Label label1;
+        private Label lblDate;
         private Label lblDateFormat;
         private CheckBox chkLocationExact;
         private ComboBox cmbSource;
@@ -183,7 +183,7 @@ namespace DbTool
             this.chkDeleteAfterUpload = new CheckBox();
             this.chkUseFileNameAsTitle = new CheckBox();
             this.chkDateExact = new CheckBox();
-            this.label1 = new Label();
+            this.lblDate = new Label();
             this.lblDateFormat = new Label();
             this.chkLocationExact = new CheckBox();
             this.cmbSource = new ComboBox();
@@ -247,7 +247,7 @@ namespace DbTool
             this.grpUploadInfo.Controls.Add(this.chkDeleteAfterUpload);
             this.grpUploadInfo.Controls.Add(this.chkUseFileNameAsTitle);
             this.grpUploadInfo.Controls.Add(this.chkDateExact);
-            this.grpUploadInfo.Controls.Add(this.label1);
+            this.grpUploadInfo.Controls.Add(this.lblDate);
             this.grpUploadInfo.Controls.Add(this.lblDateFormat);
             this.grpUploadInfo.Controls.Add(this.chkLocationExact);
             this.grpUploadInfo.Controls.Add(this.cmbSource);
@@ -346,12 +346,12 @@ namespace DbTool
             this.chkDateExact.Size = new Size(56, 16);
             this.chkDateExact.TabIndex = 16;
             this.chkDateExact.Text = "Exact?";
-            this.label1.Location = new Point(144, 240);
-            this.label1.Name = "label1";
-            this.label1.Size = new Size(32, 16);
-            this.label1.TabIndex = 37;
-            this.label1.Text = "Date: ";
-            this.label1.TextAlign = ContentAlignment.BottomLeft;
+            this.lblDate.Location = new Point(144, 240);
+            this.lblDate.Name = "lblDate";
+            this.lblDate.Size = new Size(32, 16);
+            this.lblDate.TabIndex = 37;
+            this.lblDate.Text = "Date: ";
+            this.lblDate.TextAlign = ContentAlignment.BottomLeft;
             this.lblDateFormat.Location = new Point(144, 256);
             this.lblDateFormat.Name = "lblDateFormat";
             this.lblDateFormat.Size = new Size(100, 16);
