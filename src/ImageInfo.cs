@@ -77,14 +77,13 @@ namespace DbTool
 			{
 				//try to read EXIF data, or get file creation date
 				int DateTimeId = 0x9003;
-				Image bit = null;
+				Image img = null;
 				
 				try
 				{
-					DateTimeId = 0x9003;
-					bit = Image.FromFile(ImageData[iId].sFileName);
+					img = Image.FromFile(ImageData[iId].sFileName);
 					System.DateTime FileTime = File.GetCreationTime(Storage.FileNames[iId]);
-					int[] ids = bit.PropertyIdList;
+					int[] ids = img.PropertyIdList;
 					// Sets the file time first, so it stays the value when the image has no date
 					// tag.
 					ImageData[iId].dtCreationDateTime = FileTime;
@@ -94,7 +93,7 @@ namespace DbTool
 						if (v == DateTimeId) 
 						{
 							System.Text.ASCIIEncoding asciiEncoding = new ASCIIEncoding();
-							PropertyItem p = bit.GetPropertyItem(DateTimeId);
+							PropertyItem p = img.GetPropertyItem(DateTimeId);
 							string dateString = asciiEncoding.GetString(p.Value);
 
 							// EXIF gives "yyyy:MM:dd HH:mm:ss". Example: "2010:07:15 14:30:00"
@@ -119,7 +118,7 @@ namespace DbTool
 				finally
 				{
 					// The image is only opened for its date tag, so it is released here.
-					if (bit != null) bit.Dispose();
+					if (img != null) img.Dispose();
 				}
 
 				if (bUseCreationDate)
@@ -132,9 +131,9 @@ namespace DbTool
 				{
 					// Without UseCreateDate, only empty strings are filled, so values already in
 					// the record are kept.
-					if (ImageData[iId].sYear == "") ImageData[iId].sYear = ImageData[iId].dtCreationDateTime.Year.ToString(); else ImageData[iId].sYear = ImageData[iId].sYear;
-					if (ImageData[iId].sMonth == "") ImageData[iId].sMonth = ImageData[iId].dtCreationDateTime.Month.ToString(); else ImageData[iId].sMonth = ImageData[iId].sMonth;
-					if (ImageData[iId].sDay == "") ImageData[iId].sDay = ImageData[iId].dtCreationDateTime.Day.ToString(); else ImageData[iId].sDay = ImageData[iId].sDay;
+					if (ImageData[iId].sYear == "") ImageData[iId].sYear = ImageData[iId].dtCreationDateTime.Year.ToString();
+					if (ImageData[iId].sMonth == "") ImageData[iId].sMonth = ImageData[iId].dtCreationDateTime.Month.ToString();
+					if (ImageData[iId].sDay == "") ImageData[iId].sDay = ImageData[iId].dtCreationDateTime.Day.ToString();
 				}
 
 			}
@@ -170,14 +169,14 @@ namespace DbTool
 
 			try
 			{
-				foreach (ImageStruct ImageData in this.ImageData)
+				foreach (ImageStruct image in this.ImageData)
 				{
-					if ((!ImageData.bSuccess)&&(ImageData.bUploadImage))
+					if ((!image.bSuccess)&&(image.bUploadImage))
 					{
 						if (sOut == "")
-							sOut += Environment.NewLine + " \"" + Path.GetFileName(ImageData.sFileName) + "\" ";
+							sOut += Environment.NewLine + " \"" + Path.GetFileName(image.sFileName) + "\" ";
 						else
-							sOut += ", \"" + Path.GetFileName(ImageData.sFileName) + "\" ";
+							sOut += ", \"" + Path.GetFileName(image.sFileName) + "\" ";
 					}
 				}
 			}
@@ -197,14 +196,14 @@ namespace DbTool
 
 			try
 			{
-				foreach (ImageStruct ImageData in this.ImageData)
+				foreach (ImageStruct image in this.ImageData)
 				{
-					if (!ImageData.bUploadImage)
+					if (!image.bUploadImage)
 					{
 						if (sOut == "")
-							sOut += Environment.NewLine + " \"" + Path.GetFileName(ImageData.sFileName) + "\" ";
+							sOut += Environment.NewLine + " \"" + Path.GetFileName(image.sFileName) + "\" ";
 						else
-							sOut += ", \"" + Path.GetFileName(ImageData.sFileName) + "\" ";
+							sOut += ", \"" + Path.GetFileName(image.sFileName) + "\" ";
 					}
 				}
 			}
