@@ -309,7 +309,7 @@ namespace DbTool
 
 		public bool ExistsInPeopleList (string sSearchItem)
 		{
-			return gaPeopleList.Contains((object)sSearchItem);
+			return gaPeopleList.Contains(sSearchItem);
 		}
 
 		public void AddToLocationList(string sString)
@@ -332,7 +332,7 @@ namespace DbTool
 
 		public bool ExistsInLocationList (string sSearchItem)
 		{
-			return gaLocationList.Contains((object)sSearchItem);
+			return gaLocationList.Contains(sSearchItem);
 		}
 		public void PeopleListClear()
 		{

@@ -254,9 +254,8 @@ namespace DbTool
 
 		private void btnCancelUpload_Click(object sender, EventArgs e)
 		{
-			// Defaults to No, so closing the dialog without a choice does not cancel the upload.
-			DialogResult result = DialogResult.No;
-			result = MessageBox.Show("Are you sure you want to cancel uploading photos?", "Cancel Upload?", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+			// No is the default button, so pressing Enter does not cancel the upload.
+			DialogResult result = MessageBox.Show("Are you sure you want to cancel uploading photos?", "Cancel Upload?", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 			if (result == DialogResult.Yes)
 			{
 				// Cancellation is left to the parent form. This window stays open until End is

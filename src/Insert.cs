@@ -18,7 +18,7 @@ namespace DbTool
 		/// Each call to pcIMGInsertBlob carries at most this many bytes. A 40000-byte file goes up
 		/// as 15000, 15000 and 10000, and only the last chunk is sent with IsComplete set.
 		/// </summary>
-		private const int cMaxBytesPerRead = 15000; // 1024 * 15; // 15K
+		private const int cMaxBytesPerRead = 15000;
 		private string _connectString;
 		private Callback.IProgressCallback _callback;
 		private int _timeout;
@@ -105,7 +105,6 @@ namespace DbTool
 					// The image id comes back through the output parameter. Every later phase and
 					// Undo key on it, so it must be set before anything else can fail.
 					infPicInfo.iImageId = (int)cmd.Parameters[ "@imgID" ].Value ;
-					cmd.Connection.Close();
 					con.Close();
 				// Errors from this point are caught here, so the message is prefixed with the step
 				// that failed. Phase 1 errors fall through to the outer catch as "Step 1".
@@ -265,7 +264,6 @@ namespace DbTool
 						}
 
 						oParams[22] = new SqlParameter( "@AcquiredDate", SqlDbType.DateTime );
-						oParams[22].Value = null;
 						oParams[22].Value = infPicInfo.dtCreationDateTime;
 
 						SqlHelper.ExecuteNonQuery(_connectString, CommandType.StoredProcedure,
