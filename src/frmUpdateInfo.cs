@@ -459,7 +459,7 @@ namespace DbTool
 			this.btnAction.Size = new System.Drawing.Size(75, 23);
 			this.btnAction.TabIndex = 13;
 			this.btnAction.Text = "&Update!";
-			this.btnAction.Click += new System.EventHandler(this.btnUpload_Click);
+			this.btnAction.Click += new System.EventHandler(this.btnAction_Click);
 			// 
 			// btnQuit
 			// 
@@ -501,7 +501,7 @@ namespace DbTool
 		}
 		#endregion
 
-		private void btnUpload_Click(object sender, System.EventArgs e) 
+		private void btnAction_Click(object sender, System.EventArgs e) 
 		{
 			string szSelectedFiles = txtSelectFiles.Text;
 			// The list is stored with a trailing ';' after every path, so the last ';' is trimmed
