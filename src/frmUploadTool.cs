@@ -910,7 +910,6 @@ namespace DbTool
                     string item = reader.GetString(2);
                     this.Storage.AddToGroupList(item);
                 }
-                reader.Close();
             }
             catch (Exception exception)
             {
@@ -918,7 +917,7 @@ namespace DbTool
             }
             finally
             {
-                // Also closes the reader, and so its connection, when reading a row throws.
+                // Closes the reader, and so its connection, also when reading a row throws.
                 if (reader != null)
                 {
                     reader.Close();
